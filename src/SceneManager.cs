@@ -313,6 +313,7 @@ public class SceneManager : MonoBehaviour
         {
             var go = Instantiate(groundTilePrefabs[index].gameObject, groundCon);
             item = go.GetComponent<ItemBase>();
+            item.index = index;
         }
         else
         {
