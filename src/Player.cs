@@ -35,6 +35,8 @@ public class Player : MonoBehaviour
     public GameManager gameManager;
 
     private bool isDead;
+    private float m_PlayTime;
+    private int m_NextState;
 
     public void Hurt()
     {
@@ -120,7 +122,15 @@ public class Player : MonoBehaviour
 
     public void Update()
     {
-
+        // Play time counts as SceneManager's door clock does, so each form changes as its door
+        // reaches the player.
+        if (!gameManager.sceneMgr.isPlaying) return;
+        m_PlayTime += Time.deltaTime;
+        if (m_NextState < stateChangeTimes.Count && m_PlayTime >= stateChangeTimes[m_NextState])
+        {
+            m_NextState++;
+            SetNextState();
+        }
     }
 
     IEnumerator SetChildPosition()
