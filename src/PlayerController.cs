@@ -41,7 +41,7 @@ public class PlayerController : MonoBehaviour
         var cameraHeight = Camera.main.orthographicSize * 2;
         m_ScreenSize = new Vector2(Camera.main.aspect * cameraHeight, cameraHeight);
 
-        // With offsetX 0.2, the character stands at 30% of screen width from the left, since the
+        // With offsetX 0.2, the character stands at 20% of screen width from the left, since the
         // camera is centred on 0.
         transform.position = new Vector3(m_ScreenSize.x * (-0.5f + offsetX), 0, 0);
     }
