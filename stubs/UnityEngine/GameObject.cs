@@ -19,7 +19,7 @@ namespace UnityEngine
             var copy = Copy(original, map);
             copy.name = original.name + "(Clone)";
             copy.transform.SetParent(parent);
-            foreach (var c in map.Values.OfType<Component>().Where(c => !(c is Transform)).ToList())
+            foreach (var c in map.Values.OfType<Component>().Where(c => !(c is Transform)))
             {
                 for (var type = c.GetType(); type != typeof(Component); type = type.BaseType)
                     foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -45,7 +45,7 @@ namespace UnityEngine
                 copy.m_Components.Add(k);
                 map[c] = k;
             }
-            foreach (var child in original.transform.m_Children.ToList())
+            foreach (var child in original.transform.m_Children)
                 Copy(child.gameObject, map).transform.SetParent(copy.transform);
             return copy;
         }
