@@ -114,6 +114,8 @@ namespace UnityEngine
             Log("LoadScene " + index);
             foreach (var o in m_Objects) o.m_Destroyed = true;
             m_Objects.Clear();
+            m_Awoken.Clear();
+            m_Started.Clear();
             m_Routines.Clear();
             m_Invokes.Clear();
             scenes[index]();
