@@ -99,14 +99,14 @@ public class SceneManager : MonoBehaviour
         m_ForegroundLayerID = SortingLayer.NameToID(ForegroundLayer);
         m_DistanViewLayerID = SortingLayer.NameToID(DistantViewLayer);
 
+        GenerateGround();
+        GenerateItems();
+
         var localPos = groundCon.InverseTransformPoint(player.GetPositon());
         // Preload time is how long an item spawned past the right edge needs to scroll to the
         // player, so the door arrives at the player on its scheduled time.
         doorPreLoadTime = (m_ScreenSize.x + doorPrefab.sr.bounds.size.x - localPos.x) / scrollSpeed;
         rewardPreloadTime = (m_ScreenSize.x + rewardPrefab.sr.bounds.size.x - localPos.x) / scrollSpeed;
-
-        GenerateGround();
-        GenerateItems();
 
         m_NextGenerateDistantAlongGroundInterval = Random.Range(minGenerateDistantAlongGroundInterval, maxGenerateDistantAlongGroundInterval);
     }
@@ -218,7 +218,7 @@ public class SceneManager : MonoBehaviour
             m_Door.gameObject.SetActive(true);
         }
 
-        var x = m_ScreenSize.x + doorPrefab.sr.bounds.size.x;
+        var x = groundCon.position.x + m_ScreenSize.x + doorPrefab.sr.bounds.size.x;
         // The ray starts at half the screen height and runs down one full screen; if it hits no
         // ground, the item keeps its old position.
         var select = Physics2D.Raycast(new Vector2(x, m_ScreenSize.y * 0.5f), Vector2.down, m_ScreenSize.y);
@@ -236,7 +236,7 @@ public class SceneManager : MonoBehaviour
 
         m_Reward = go.GetComponent<ItemBase>();
 
-        var x = m_ScreenSize.x + rewardPrefab.sr.bounds.size.x;
+        var x = groundCon.position.x + m_ScreenSize.x + rewardPrefab.sr.bounds.size.x;
         var select = Physics2D.Raycast(new Vector2(x, m_ScreenSize.y * 0.5f), Vector2.down, m_ScreenSize.y);
         if (select.collider != null)
         {
@@ -358,9 +358,9 @@ public class SceneManager : MonoBehaviour
             m_TimeFromLastGenerateDistantDefault = 0;
 
             // The next backdrop waits at least the time it takes to scroll twice this item's
-            // width, and never less than the minimum; this limits overlap.
+            // width, kept between the minimum and the maximum; this limits overlap.
             var timeToPassNextItem = item.sr.bounds.size.x * 2f / scrollSpeed;
-            timeToPassNextItem = Mathf.Max(timeToPassNextItem, m_NextGenerateDistantDefaultInterval);
+            timeToPassNextItem = Mathf.Min(timeToPassNextItem, maxGenerateDistantDefaultInterval);
             timeToPassNextItem = Mathf.Max(timeToPassNextItem, minGenerateDistantDefaultInterval);
             m_NextGenerateDistantDefaultInterval = Random.Range(timeToPassNextItem, maxGenerateDistantDefaultInterval);
         }
@@ -382,9 +382,7 @@ public class SceneManager : MonoBehaviour
             m_DistantTileList.Add(item);
         }
 
-        // The loop bound is the spacing, not the count, so the number of initial sky items depends
-        // on screen width.
-        for (int i = 0; i < contentOffsetX + 1f; i++)
+        for (int i = 0; i < oftedNum + 1; i++)
         {
             var item = GenerateRandDistantItemDefault(true, contentOffsetX * i + Random.Range(0f, contentOffsetX * 0.5f));
             m_DefaultTitleList.Add(item);
@@ -410,7 +408,7 @@ public class SceneManager : MonoBehaviour
         var width = item.sr.bounds.size.x;
         var height = item.sr.bounds.size.y;
 
-        var x = isInit ? offsetX : m_ScreenSize.x + width;
+        var x = groundCon.position.x + (isInit ? offsetX : m_ScreenSize.x + width);
         var select = Physics2D.Raycast(new Vector2(x, m_ScreenSize.y * 0.5f), Vector2.down, m_ScreenSize.y);
         if (select.collider != null)
         {

@@ -16,7 +16,7 @@ public class SoundController : MonoBehaviour {
 
 	public List<AudioData> audioDatas;
 
-	Dictionary<string, AudioSource> m_AudioMap;
+	Dictionary<string, AudioSource> m_AudioMap = new Dictionary<string, AudioSource>();
 
 	void Awake()
 	{

@@ -42,6 +42,16 @@ public class GameTests
         Wait(1f / 60);
     }
 
+    /// <summary>
+    /// Puts the ground container at the view's bottom-left corner before the first frame, where
+    /// the scene manager puts it too.
+    /// </summary>
+    static void PutGroundAtCorner(bool atCorner)
+    {
+        var camera = Find("Main Camera").GetComponent<Camera>();
+        if (atCorner) Find("Ground").transform.position = new Vector3(-camera.orthographicSize * camera.aspect, -camera.orthographicSize, 0);
+    }
+
     static void AssertForm(string form)
     {
         Assert.Equal(new[] { form }, new[] { "Child", "Man", "OldMan" }.Where(Active));
@@ -93,9 +103,12 @@ public class GameTests
         Assert.True(tile.position.x < x);
     }
 
-    [Fact]
-    public void DoorsAgeTheCharacter()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void DoorsAgeTheCharacter(bool groundAtCorner)
     {
+        PutGroundAtCorner(groundAtCorner);
         StartRun();
         while (!Scene.isPlaying) Wait(1f / 60);
         Wait(14.9f);
@@ -109,11 +122,15 @@ public class GameTests
         AssertForm("OldMan");
     }
 
-    [Fact]
-    public void TheRunEndsWithTheRewardAndTheBonusWindow()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TheRunEndsWithTheRewardAndTheBonusWindow(bool groundAtCorner)
     {
+        PutGroundAtCorner(groundAtCorner);
         StartRun();
         Wait(54.9f);
+        Assert.True(Scene.forceStop);
         Assert.True(Active("Danmu"));
         Wait(0.2f);
         Assert.False(Active("Danmu"));
@@ -182,6 +199,10 @@ public class GameTests
         // One tile prefab, so that the recycled tile is the one taken again.
         Scene.groundTilePrefabs.RemoveAt(1);
         StartRun();
+        var camera = Find("Main Camera").GetComponent<Camera>();
+        var width = camera.orthographicSize * 2 * camera.aspect;
+        var alongGround = Engine.objects.Where(o => o.name == "Scenery(Clone)" && !Scene.m_DistantTileSpritesDefault.Contains(o.GetComponent<SpriteRenderer>().sprite));
+        Assert.InRange(alongGround.Min(o => o.transform.position.x), -width / 2, -width / 2 + width / 8);
         var first = Tiles().OrderBy(t => t.position.x).First();
         Wait(5f);
         var strip = Tiles().OrderBy(t => t.position.x).ToList();

@@ -61,6 +61,7 @@ namespace UnityEngine
     {
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
 
+        public static float Min(float a, float b) => Math.Min(a, b);
         public static float Max(float a, float b) => Math.Max(a, b);
     }
 
