@@ -36,7 +36,7 @@ public class GameManager : MonoBehaviour
     public float playDuration = 60;
     public float pureDuration = 5;
     public float oldManDuration = 15;
-    private bool stoped;
+    private bool stopped;
     private bool enterPureArea;
     private bool nameAni;
 
@@ -86,14 +86,14 @@ public class GameManager : MonoBehaviour
         }
         else if (m_GameState == GameState.STATE_GAME)
         {
-            if (!stoped)
+            if (!stopped)
             {
                 // A forced stop from the scene ends play early, but the timeout alone only counts
                 // once a reward exists, so the walk toward it always has a target.
                 if (sceneMgr.forceStop || (Time.time - m_StartTime > playDuration && sceneMgr.bonusController != null))
                 {
-                    stoped = true;
-                    player.MoveFoward();
+                    stopped = true;
+                    player.MoveForward();
                 }
             }
 

@@ -107,7 +107,7 @@ public class Player : MonoBehaviour
         }
     }
 
-    public void MoveFoward()
+    public void MoveForward()
     {
         playerController.AniPlay();
         // The two-second delay matches the controller's default walk time, so the old man stands

@@ -46,7 +46,7 @@ public class PlayerController : MonoBehaviour
         transform.position = new Vector3(m_ScreenSize.x * (-0.5f + offsetX), 0, 0);
     }
 
-    public Vector3 GetPositon() {
+    public Vector3 GetPosition() {
         return this.transform.position;
     }
 

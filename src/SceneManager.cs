@@ -35,7 +35,7 @@ public class SceneManager : MonoBehaviour
     private Queue<ItemBase> m_GroundTiles = new Queue<ItemBase>();
 
     private List<ItemBase> m_DistantTileList = new List<ItemBase>();
-    private List<ItemBase> m_DefaultTitleList = new List<ItemBase>();
+    private List<ItemBase> m_DefaultTileList = new List<ItemBase>();
     private List<float> m_DefaultTileSpeedOffset = new List<float>();
     private Stack<ItemBase> m_DistantTilesPool = new Stack<ItemBase>();
 
@@ -78,7 +78,7 @@ public class SceneManager : MonoBehaviour
     private float m_TimeFromLastGenerateDistantDefault;
 
     private int m_ForegroundLayerID;
-    private int m_DistanViewLayerID;
+    private int m_DistantViewLayerID;
 
     public PlayerController player;
 
@@ -97,12 +97,12 @@ public class SceneManager : MonoBehaviour
         m_ScreenSize = new Vector2(Camera.main.aspect * cameraHeight, cameraHeight);
 
         m_ForegroundLayerID = SortingLayer.NameToID(ForegroundLayer);
-        m_DistanViewLayerID = SortingLayer.NameToID(DistantViewLayer);
+        m_DistantViewLayerID = SortingLayer.NameToID(DistantViewLayer);
 
         GenerateGround();
         GenerateItems();
 
-        var localPos = groundCon.InverseTransformPoint(player.GetPositon());
+        var localPos = groundCon.InverseTransformPoint(player.GetPosition());
         // Preload time is how long an item spawned past the right edge needs to scroll to the
         // player, so the door arrives at the player on its scheduled time.
         doorPreLoadTime = (m_ScreenSize.x + doorPrefab.sr.bounds.size.x - localPos.x) / scrollSpeed;
@@ -148,7 +148,7 @@ public class SceneManager : MonoBehaviour
         }
 
         MoveItems(m_DistantTileList, m_DistantTilesPool, offsetX);
-        MoveItems(m_DefaultTitleList, m_DistantTilesPool, offsetX, m_DefaultTileSpeedOffset);
+        MoveItems(m_DefaultTileList, m_DistantTilesPool, offsetX, m_DefaultTileSpeedOffset);
 
         if (m_Door != null)
         {
@@ -186,7 +186,7 @@ public class SceneManager : MonoBehaviour
         // once every door has spawned.
         if (!m_NoMoreDoor && m_Time + doorPreLoadTime >= stateChangeTimes[m_SceneState])
         {
-            GenearteADoor();
+            GenerateADoor();
             m_SceneState++;
 
             if (m_SceneState == stateChangeTimes.Count)
@@ -206,7 +206,7 @@ public class SceneManager : MonoBehaviour
         }
     }
 
-    void GenearteADoor()
+    void GenerateADoor()
     {
         if (m_Door == null)
         {
@@ -353,7 +353,7 @@ public class SceneManager : MonoBehaviour
         if (m_TimeFromLastGenerateDistantDefault > m_NextGenerateDistantDefaultInterval)
         {
             var item = GenerateRandDistantItemDefault();
-            m_DefaultTitleList.Add(item);
+            m_DefaultTileList.Add(item);
             m_DefaultTileSpeedOffset.Add(Random.Range(0f, 0.5f));
             m_TimeFromLastGenerateDistantDefault = 0;
 
@@ -385,7 +385,7 @@ public class SceneManager : MonoBehaviour
         for (int i = 0; i < oftedNum + 1; i++)
         {
             var item = GenerateRandDistantItemDefault(true, contentOffsetX * i + Random.Range(0f, contentOffsetX * 0.5f));
-            m_DefaultTitleList.Add(item);
+            m_DefaultTileList.Add(item);
             m_DefaultTileSpeedOffset.Add(Random.Range(0f, 0.5f));
         }
     }
@@ -414,7 +414,7 @@ public class SceneManager : MonoBehaviour
         {
             item.transform.position = new Vector3(x, select.point.y + height * 0.5f, 0);
         }
-        item.sr.sortingLayerID = isForeground ? m_ForegroundLayerID : m_DistanViewLayerID; 
+        item.sr.sortingLayerID = isForeground ? m_ForegroundLayerID : m_DistantViewLayerID; 
 
         return item;
     }
