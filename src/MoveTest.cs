@@ -16,7 +16,7 @@ public class MoveTest : MonoBehaviour {
 
 	private float startTime;
 
-	private float friction;
+	private float fraction;
 
 	public bool action;
 
@@ -50,8 +50,8 @@ public class MoveTest : MonoBehaviour {
 
 		// The fraction is not clamped, and Vector3.Lerp clamps to 1, so the object rests at the
 		// end point after arriving.
-		friction = (Time.time - startTime) * moveSpeed / distance;
+		fraction = (Time.time - startTime) * moveSpeed / distance;
 
-		m_testObj.transform.position = Vector3.Lerp(pointStart.position, pointEnd.position, friction);
+		m_testObj.transform.position = Vector3.Lerp(pointStart.position, pointEnd.position, fraction);
 	}
 }

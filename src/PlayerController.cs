@@ -30,7 +30,7 @@ public class PlayerController : MonoBehaviour
 
     private float startTime;
 
-    private float friction;
+    private float fraction;
 
     private bool action;
 
@@ -65,8 +65,8 @@ public class PlayerController : MonoBehaviour
         }
         if (action)
         {
-            friction = (Time.time - startTime) * moveSpeed / distance;
-            transform.position = Vector3.Lerp(pointStart, pointEnd, friction);
+            fraction = (Time.time - startTime) * moveSpeed / distance;
+            transform.position = Vector3.Lerp(pointStart, pointEnd, fraction);
         }
     }
 

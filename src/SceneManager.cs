@@ -221,10 +221,10 @@ public class SceneManager : MonoBehaviour
         var x = groundCon.position.x + m_ScreenSize.x + doorPrefab.sr.bounds.size.x;
         // The ray starts at half the screen height and runs down one full screen; if it hits no
         // ground, the item keeps its old position.
-        var select = Physics2D.Raycast(new Vector2(x, m_ScreenSize.y * 0.5f), Vector2.down, m_ScreenSize.y);
-        if (select.collider != null)
+        var hit = Physics2D.Raycast(new Vector2(x, m_ScreenSize.y * 0.5f), Vector2.down, m_ScreenSize.y);
+        if (hit.collider != null)
         {
-            m_Door.transform.position = new Vector3(x, select.point.y + m_Door.sr.bounds.size.y * 0.5f, 0);
+            m_Door.transform.position = new Vector3(x, hit.point.y + m_Door.sr.bounds.size.y * 0.5f, 0);
         }
     }
 
@@ -237,10 +237,10 @@ public class SceneManager : MonoBehaviour
         m_Reward = go.GetComponent<ItemBase>();
 
         var x = groundCon.position.x + m_ScreenSize.x + rewardPrefab.sr.bounds.size.x;
-        var select = Physics2D.Raycast(new Vector2(x, m_ScreenSize.y * 0.5f), Vector2.down, m_ScreenSize.y);
-        if (select.collider != null)
+        var hit = Physics2D.Raycast(new Vector2(x, m_ScreenSize.y * 0.5f), Vector2.down, m_ScreenSize.y);
+        if (hit.collider != null)
         {
-            m_Reward.transform.position = new Vector3(x, select.point.y + m_Reward.sr.bounds.size.y * 0.5f, 0);
+            m_Reward.transform.position = new Vector3(x, hit.point.y + m_Reward.sr.bounds.size.y * 0.5f, 0);
         }
     }
 
@@ -370,11 +370,11 @@ public class SceneManager : MonoBehaviour
     {
         // Random.Range with ints excludes the maximum, so there are 3 to 5 sky pieces and 4 to 7
         // ground pieces.
-        var oftedNum = Random.Range(3, 6);
+        var defaultNum = Random.Range(3, 6);
         var foremostNum = Random.Range(4, 8);
 
         var foremostOffsetX = m_ScreenSize.x / foremostNum;
-        var contentOffsetX = m_ScreenSize.x / oftedNum;
+        var contentOffsetX = m_ScreenSize.x / defaultNum;
          
         for (int i = 0; i < foremostNum + 1; i++)
         {    
@@ -382,7 +382,7 @@ public class SceneManager : MonoBehaviour
             m_DistantTileList.Add(item);
         }
 
-        for (int i = 0; i < oftedNum + 1; i++)
+        for (int i = 0; i < defaultNum + 1; i++)
         {
             var item = GenerateRandDistantItemDefault(true, contentOffsetX * i + Random.Range(0f, contentOffsetX * 0.5f));
             m_DefaultTileList.Add(item);
@@ -409,10 +409,10 @@ public class SceneManager : MonoBehaviour
         var height = item.sr.bounds.size.y;
 
         var x = groundCon.position.x + (isInit ? offsetX : m_ScreenSize.x + width);
-        var select = Physics2D.Raycast(new Vector2(x, m_ScreenSize.y * 0.5f), Vector2.down, m_ScreenSize.y);
-        if (select.collider != null)
+        var hit = Physics2D.Raycast(new Vector2(x, m_ScreenSize.y * 0.5f), Vector2.down, m_ScreenSize.y);
+        if (hit.collider != null)
         {
-            item.transform.position = new Vector3(x, select.point.y + height * 0.5f, 0);
+            item.transform.position = new Vector3(x, hit.point.y + height * 0.5f, 0);
         }
         item.sr.sortingLayerID = isForeground ? m_ForegroundLayerID : m_DistantViewLayerID; 
 
