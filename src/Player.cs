@@ -44,7 +44,7 @@ public class Player : MonoBehaviour
 
         HP -= 1;
         // The slider shows HP as a fraction, e.g. 7 of 10 gives 0.7.
-        hpSlider.value = ((float)HP / (float)HpMax);
+        hpSlider.value = (float)HP / HpMax;
         if (HP <= 0)
         {
             // HP keeps falling below zero on further hits, so this flag makes the death handling

@@ -57,7 +57,6 @@ public class PlayerController : MonoBehaviour
         var raycast = Physics2D.Raycast(new Vector2(transform.position.x, transform.position.y),Vector2.down, m_ScreenSize.y);
         if (raycast.collider != null)
         {
-            var hitPoint = raycast.point;
             if (!action)
             {
                 transform.position = new Vector3(transform.position.x, raycast.point.y, 0);

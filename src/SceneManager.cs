@@ -326,8 +326,7 @@ public class SceneManager : MonoBehaviour
     Sprite GetRandGroundTileSprite()
     {
         var index = Random.Range(0, m_GroundTileSprites.Count);
-        var item = m_GroundTileSprites[index];
-        return item;
+        return m_GroundTileSprites[index];
     }
 
     void MoveItem(Transform itemTran, float offsetX)

@@ -45,7 +45,7 @@ public class SoundController : MonoBehaviour {
 	{
 		foreach (var item  in _instance.m_AudioMap)
 		{
-			_instance.m_AudioMap[item.Key].Stop();
+			item.Value.Stop();
 		}
 	}
 
