@@ -28,6 +28,8 @@ public class GameTests
     static bool Playing(string name) => Find(name).GetComponent<AudioSource>().isPlaying;
     static bool Set(string name, string parameter) => Find(name).GetComponent<Animator>().GetBool(parameter);
     static SceneManager Scene => Find("SceneManager").GetComponent<SceneManager>();
+    static Camera View => Find("Main Camera").GetComponent<Camera>();
+    static float ViewWidth => View.orthographicSize * 2 * View.aspect;
     static List<Transform> Tiles() => Engine.objects.Where(o => o.name.StartsWith("Ground ") && o.activeInHierarchy).Select(o => o.transform).ToList();
 
     /// <summary>
@@ -48,8 +50,7 @@ public class GameTests
     /// </summary>
     static void PutGroundAtCorner(bool atCorner)
     {
-        var camera = Find("Main Camera").GetComponent<Camera>();
-        if (atCorner) Find("Ground").transform.position = new Vector3(-camera.orthographicSize * camera.aspect, -camera.orthographicSize, 0);
+        if (atCorner) Find("Ground").transform.position = new Vector3(-ViewWidth / 2, -View.orthographicSize, 0);
     }
 
     static void AssertForm(string form)
@@ -199,8 +200,7 @@ public class GameTests
         // One tile prefab, so that the recycled tile is the one taken again.
         Scene.groundTilePrefabs.RemoveAt(1);
         StartRun();
-        var camera = Find("Main Camera").GetComponent<Camera>();
-        var width = camera.orthographicSize * 2 * camera.aspect;
+        var width = ViewWidth;
         var alongGround = Engine.objects.Where(o => o.name == "Scenery(Clone)" && !Scene.m_DistantTileSpritesDefault.Contains(o.GetComponent<SpriteRenderer>().sprite));
         Assert.InRange(alongGround.Min(o => o.transform.position.x), -width / 2, -width / 2 + width / 8);
         var first = Tiles().OrderBy(t => t.position.x).First();
@@ -218,8 +218,7 @@ public class GameTests
         var player = Find("Player").transform;
         player.position = new Vector3(0, 3, 0);
         Wait(0.1f);
-        var camera = Find("Main Camera").GetComponent<Camera>();
-        var width = camera.orthographicSize * 2 * camera.aspect;
+        var width = ViewWidth;
         Assert.Equal(width * 0.2f - width * 0.5f, player.position.x, 3);
         Assert.Equal(Tiles()[0].position.y + 1.25f, player.position.y, 3);
     }
