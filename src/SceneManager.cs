@@ -367,8 +367,8 @@ public class SceneManager : MonoBehaviour
 
     void GenerateItems()
     {
-        // Random.Range with ints excludes the maximum, so there are 3 to 5 sky pieces and 4 to 7
-        // ground pieces.
+        // Random.Range with ints excludes the maximum, so the view is split into 3 to 5 sky spans
+        // and 4 to 7 ground spans, with one piece more than spans.
         var defaultNum = Random.Range(3, 6);
         var foremostNum = Random.Range(4, 8);
 
